@@ -34,10 +34,11 @@ namespace MonsterRunner3D
             float pale = Math.Min(1f, m.HitFlash) * 0.7f;
             Color body = Color.FromArgb(30 + (int)(225 * pale), 70 + (int)(185 * pale), 230 + (int)(25 * pale));
             Color leg = Color.FromArgb(20 + (int)(235 * pale), 45 + (int)(210 * pale), 160 + (int)(95 * pale));
+            Vec3 bodySize = new Vec3(1.4f, 0.9f, 1.8f) * s;
             var parts = new List<(Vec3 c, Vec3 size, float rot, Color col)>();
             if (m.IsBlownUp)
             {
-                parts.Add((m.PiecePos[0], new Vec3(1.4f, 0.9f, 1.8f) * s, m.Yaw, body));
+                parts.Add((m.PiecePos[0], bodySize, m.Yaw, body));
                 for (int i = 1; i < 9; i++) parts.Add((m.PiecePos[i], new Vec3(0.16f, 0.16f, 1.3f) * s, m.Yaw + i * 0.8f, leg));
             }
             else
@@ -45,7 +46,7 @@ namespace MonsterRunner3D
                 // A point given in the monster's own frame: x to its right, z ahead.
                 float sn = (float)Math.Sin(m.Yaw), cs = (float)Math.Cos(m.Yaw);
                 Func<float, float, float, Vec3> at = (x, y, z) => m.Position + new Vec3(cs * x + sn * z, y, -sn * x + cs * z) * s;
-                parts.Add((at(0, 1.1f, 0), new Vec3(1.4f, 0.9f, 1.8f) * s, m.Yaw, body));
+                parts.Add((at(0, 1.1f, 0), bodySize, m.Yaw, body));
                 parts.Add((at(-0.3f, 1.3f, 0.92f), new Vec3(0.2f, 0.2f, 0.1f) * s, m.Yaw, Color.Yellow));
                 parts.Add((at(0.3f, 1.3f, 0.92f), new Vec3(0.2f, 0.2f, 0.1f) * s, m.Yaw, Color.Yellow));
                 // Four legs a side; neighbours and opposite legs swing out of step.
