@@ -32,8 +32,8 @@ namespace MonsterRunner3D
         {
             float s = m.Scale;
             float pale = Math.Min(1f, m.HitFlash) * 0.7f;
-            Color body = Color.FromArgb(30 + (int)(225 * pale), 70 + (int)(185 * pale), 230 + (int)(25 * pale));
-            Color leg = Color.FromArgb(20 + (int)(235 * pale), 45 + (int)(210 * pale), 160 + (int)(95 * pale));
+            Color body = TowardWhite(Color.FromArgb(30, 70, 230), pale);
+            Color leg = TowardWhite(Color.FromArgb(20, 45, 160), pale);
             Vec3 bodySize = new Vec3(1.4f, 0.9f, 1.8f) * s;
             var parts = new List<(Vec3 c, Vec3 size, float rot, Color col)>();
             if (m.IsBlownUp)
@@ -86,6 +86,11 @@ namespace MonsterRunner3D
             }
         }
 
+        private static Color TowardWhite(Color c, float k)
+        {
+            return Color.FromArgb(c.R + (int)((255 - c.R) * k), c.G + (int)((255 - c.G) * k), c.B + (int)((255 - c.B) * k));
+        }
+
         private static Vec3[] Quad(float x0, float x1, float z0, float z1)
         {
             return new[] { new Vec3(x0, 0, z0), new Vec3(x1, 0, z0), new Vec3(x1, 0, z1), new Vec3(x0, 0, z1) };
@@ -95,24 +100,23 @@ namespace MonsterRunner3D
         // nothing behind the eye is drawn.
         private static void FillPoly(Graphics g, Vec3[] pts, Color col, Vec3 camPos, float camYaw, int w, int h)
         {
-            var screen = new List<PointF>();
+            // World to eye space: X to the right, Y up, Z along the view.
+            float sn = (float)Math.Sin(camYaw), cs = (float)Math.Cos(camYaw);
+            var eye = new Vec3[pts.Length];
             for (int i = 0; i < pts.Length; i++)
             {
-                Vec3 a = ToCamera(pts[i], camPos, camYaw);
-                Vec3 b = ToCamera(pts[(i + 1) % pts.Length], camPos, camYaw);
+                Vec3 d = pts[i] - camPos;
+                eye[i] = new Vec3(d.X * cs - d.Z * sn, d.Y, d.X * sn + d.Z * cs);
+            }
+            var screen = new List<PointF>();
+            for (int i = 0; i < eye.Length; i++)
+            {
+                Vec3 a = eye[i], b = eye[(i + 1) % eye.Length];
                 if (a.Z >= Near) screen.Add(Project(a, w, h));
                 if ((a.Z >= Near) != (b.Z >= Near)) screen.Add(Project(a + (b - a) * ((Near - a.Z) / (b.Z - a.Z)), w, h));
             }
             if (screen.Count < 3) return;
             using (var brush = new SolidBrush(col)) g.FillPolygon(brush, screen.ToArray());
-        }
-
-        // World to eye space: X to the right, Y up, Z along the view.
-        private static Vec3 ToCamera(Vec3 p, Vec3 camPos, float camYaw)
-        {
-            Vec3 d = p - camPos;
-            float sn = (float)Math.Sin(camYaw), cs = (float)Math.Cos(camYaw);
-            return new Vec3(d.X * cs - d.Z * sn, d.Y, d.X * sn + d.Z * cs);
         }
 
         private static PointF Project(Vec3 c, int w, int h)
