@@ -79,7 +79,7 @@ namespace MonsterRunner3D
             float randomX = (float)(rnd.NextDouble() * 14.0 - 7.0); // В пределах +-7 м от центра дороги
             // Pickups sit within 7 m either side of the road centre, and each one is 12 to 26 m
             // beyond the last, so the road never runs dry ahead.
-            roadPickups.Add(new FirecrackerItem(new Vec3(randomX, 0.8f, nextPickupZ), (float)(rnd.NextDouble() * 6.28)));
+            roadPickups.Add(new FirecrackerItem(new Vec3(randomX, 0.8f, nextPickupZ), (float)(rnd.NextDouble() * Math.PI * 2)));
             nextPickupZ += 12f + (float)(rnd.NextDouble() * 14.0);
         }
 

@@ -53,7 +53,7 @@ namespace MonsterRunner3D
                 for (int i = 0; i < 8; i++)
                 {
                     float side = i < 4 ? -1f : 1f;
-                    float phase = m.WalkPhase + (i % 4) * 1.5708f + (i < 4 ? 0 : 3.1416f);
+                    float phase = m.WalkPhase + (i % 4) * (float)Math.PI / 2 + (i < 4 ? 0 : (float)Math.PI);
                     float z = -0.75f + 0.5f * (i % 4) + (float)Math.Sin(phase) * 0.3f;
                     float lift = Math.Max(0, (float)Math.Cos(phase)) * 0.25f;
                     parts.Add((at(side * 1.05f, 1.35f + lift, z), new Vec3(0.7f, 0.16f, 0.16f) * s, m.Yaw, leg));
