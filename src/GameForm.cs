@@ -319,16 +319,16 @@ namespace MonsterRunner3D
                     if (!m.IsBlownUp)
                     {
                         // The 30 in this text is a fixed figure and is not read from the monster.
-                        string distStr = $"ГИГАНТ: {m.CurrentHP} / 30 петард  (Дистанция: {dist:0} м)";
-                        g.DrawString(distStr, hud, Brushes.DeepSkyBlue, 16, 44);
+                        string giantStatus = $"ГИГАНТ: {m.CurrentHP} / 30 петард  (Дистанция: {dist:0} м)";
+                        g.DrawString(giantStatus, hud, Brushes.DeepSkyBlue, 16, 44);
                     }
                     else
                     {
                         // Assumes the giant rebuilds after 15 s of RebuildTimer. The clamp keeps
                         // the countdown from going negative.
                         float timeLeft = Math.Max(0, 15f - m.RebuildTimer);
-                        string distStr = $"ГИГАНТ РАЗОРВАН НА КУСКИ! Сборка через: {timeLeft:0.0} сек!";
-                        g.DrawString(distStr, hud, Brushes.OrangeRed, 16, 44);
+                        string giantStatus = $"ГИГАНТ РАЗОРВАН НА КУСКИ! Сборка через: {timeLeft:0.0} сек!";
+                        g.DrawString(giantStatus, hud, Brushes.OrangeRed, 16, 44);
                     }
                 }
 
