@@ -292,7 +292,7 @@ namespace MonsterRunner3D
             // Частицы
             foreach (var p in particles)
             {
-                // A particle's Life, scaled by 5, is passed as the box's rotation or size input.
+                // A particle's Life, scaled by 5, is passed as the box's rotation.
                 // It falls by 1.8 per second, so a particle lasts about 0.56 s.
                 Renderer3D.DrawBox(g, p.Position, new Vec3(0.25f, 0.25f, 0.25f), p.Life * 5, p.Col, playerPos, playerYaw, w, h);
             }
